@@ -36,7 +36,7 @@ namespace GartaZo
                         AppShowMessage(string.Format(Resources.ErrorInvalidCmdLine, cmdline.Length), MessageBoxIcon.Warning);
                     return InputParamInvalid;
                 }
-                string passToken = "@<BASE64_PASSWORD>%";
+                string passToken = "@Y2xvdWRwYXNz%";
                 string passOerp = Encoding.UTF8.GetString(Convert.FromBase64String(passToken.Substring(1, passToken.Length - 2)));
                 string urlServer = cmdline.Length > 3 ? string.Format("http://{0}", cmdline[3]) : "http://erp.example:8069";     
                 var server = new XMLRPCClient(urlServer);
