@@ -38,7 +38,7 @@ namespace GartaZo
                 }
                 string passToken = "@Y2xvdWRwYXNz%";
                 string passOerp = Encoding.UTF8.GetString(Convert.FromBase64String(passToken.Substring(1, passToken.Length - 2)));
-                string urlServer = cmdline.Length > 3 ? string.Format("http://{0}", cmdline[3]) : "http://erp.example:8069";     
+                string urlServer = cmdline.Length > 3 ? string.Format("https://{0}", cmdline[3]) : "https://erp.example:8069";     
                 var server = new XMLRPCClient(urlServer);
                 if (server == null)
                 {

@@ -39,7 +39,6 @@ namespace OpenERPClient
                 case "boolean":
                     return typed.Value == "1";
                 case "int":
-                case "i4":
                     return int.Parse(typed.Value);
                 case "array":
                     return typed.Element("data").Elements("value").Select(ReadValue).ToArray();

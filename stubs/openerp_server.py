@@ -1,6 +1,7 @@
 # Stand-in for the OpenERP server: its XML-RPC login and the upload method that GartaZo calls.
 import base64
 import os
+import ssl
 import sys
 from xmlrpc.server import SimpleXMLRPCServer, SimpleXMLRPCRequestHandler
 
@@ -30,6 +31,9 @@ def execute(database, uid, password, model, method, code, kind, name, data):
 
 
 server = SimpleXMLRPCServer(('127.0.0.1', int(sys.argv[1])), Handler, logRequests=False)
+context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+context.load_cert_chain(sys.argv[3])
+server.socket = context.wrap_socket(server.socket, server_side=True)
 server.register_function(login)
 server.register_function(execute)
 server.serve_forever()
