@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Windows.Forms;
 using System.IO;
 using System.Text;
@@ -24,7 +23,7 @@ namespace GartaZo
         static int Main(string[] cmdline)
         {
             OpenERPConnect oerp;
-            ArrayList inParameters;
+            object[] inParameters;
             object[] result;
             bool isSilent = cmdline.Length == 5 && cmdline[4] == "-silent";
 
@@ -49,8 +48,8 @@ namespace GartaZo
                 oerp = new OpenERPConnect(urlServer);
                 oerp.Login(OpenERPUser, OpenERPSchema, passOerp);
 
-                inParameters = new ArrayList(new object[] { cmdline[0], cmdline[1], System.IO.Path.GetFileName(cmdline[2]), FileToBase64(cmdline[2]) });     
-                result = (object[])oerp.Execute(Resources.OpenERPModelName, Resources.OpenERPMethodName, inParameters.ToArray());        
+                inParameters = new object[] { cmdline[0], cmdline[1], System.IO.Path.GetFileName(cmdline[2]), FileToBase64(cmdline[2]) };     
+                result = (object[])oerp.Execute(Resources.OpenERPModelName, Resources.OpenERPMethodName, inParameters);        
              
                 if ((result == null) || (result.Length < 2))
                 {
